@@ -29,11 +29,8 @@ namespace KNmPocofBD.ServiceReference {
         [global::System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmPocofWCF/AS_DataRequest", ReplyAction="http://kactus/IKNmPocofWCF/AS_DataRequestResponse")]
         object AS_DataRequest(string ProviderName, object[] Data);
         
-        /// <summary>
-        /// No known type is declared for object[] here, so a result containing an array cannot be
-        /// deserialised unless another declaration covers it.
-        /// </summary>
         [global::System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmPocofWCF/AS_GetProviderNames", ReplyAction="http://kactus/IKNmPocofWCF/AS_GetProviderNamesResponse")]
+        [global::System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_GetProviderNames();
         
         [global::System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKNmPocofWCF/AS_GetParams", ReplyAction="http://kactus/IKNmPocofWCF/AS_GetParamsResponse")]
