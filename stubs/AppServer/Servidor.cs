@@ -57,14 +57,14 @@ namespace AppServer
 		}
 
 		/// <summary>
-		/// Deja de escuchar y cierra cada conexión abierta, con lo que sus sesiones terminan.
+		/// Deja de escuchar y corta cada conexión abierta, como una conexión caída: sus sesiones terminan.
 		/// </summary>
 		public void Detener()
 		{
 			escucha.Stop();
 			lock (conexiones)
 			{
-				conexiones.ForEach(c => c.Close());
+				conexiones.ForEach(c => c.Client.Close(0));
 				conexiones.Clear();
 			}
 		}
@@ -118,6 +118,10 @@ namespace AppServer
 			}
 			finally
 			{
+				lock (conexiones)
+				{
+					conexiones.Remove(cliente);
+				}
 				cliente.Close();
 			}
 		}
