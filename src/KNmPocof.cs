@@ -54,9 +54,12 @@ namespace KNmPocofBD
 		{
 			g_valueA = valueA;
 			g_valueB = valueB;
-			// Each call builds a fresh channel and drops the reference to the previous one without
-			// closing it. Saving the two values first is what lets InicializaServer rebuild the
-			// channel later.
+			// Each call aborts the previous channel, often faulted, and builds a fresh one. Saving
+			// the two values first is what lets InicializaServer rebuild the channel later.
+			if (com != null)
+			{
+				((IClientChannel)com).Abort();
+			}
 			com = new ServiceWrapper<IKNmPocofWCF>(valueA, valueB).Channel;
 		}
 
@@ -64,8 +67,9 @@ namespace KNmPocofBD
 
 		/// <summary>
 		/// Exceptions are turned into COMException so COM callers see an HRESULT failure rather
-		/// than a managed crash. A dropped connection or timeout triggers one reconnect and one
-		/// retry. An exception from the retry escapes unwrapped.
+		/// than a managed crash. A dropped connection triggers one reconnect and one retry; a timeout
+		/// is not retried, as the server may already have applied the delta. An exception from the
+		/// retry escapes unwrapped.
 		/// </summary>
 		public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
 		{
@@ -96,15 +100,9 @@ namespace KNmPocofBD
 				}
 				return data;
 			}
-			catch (TimeoutException)
+			catch (TimeoutException ex)
 			{
-				this.InicializaServer();
-				data = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-				if (data == null)
-				{
-					return DBNull.Value;
-				}
-				return data;
+				throw new COMException(ex.GetType().FullName + Message);
 			}
 			catch (global::System.Exception ex)
 			{
@@ -332,13 +330,13 @@ namespace KNmPocofBD
 			{
 				p_data_out = 0;
 				p_txtError = ex.Message;
-				return 0;
+				return 1;
 			}
 			catch (TimeoutException ex)
 			{
 				p_data_out = 0;
 				p_txtError = ex.Message;
-				return 0;
+				return 1;
 			}
 			catch (global::System.Exception ex)
 			{
@@ -515,8 +513,9 @@ namespace KNmPocofBD
 		{
 			try
 			{
-				// The array is cast again inside each retry branch because variables declared in
-				// the try block are not in scope in the catch blocks.
+				// The array is cast again inside the retry branch because variables declared in
+				// the try block are not in scope in the catch blocks. A timeout is not retried, as
+				// the server may already have run the SQL.
 				object[] arrDataIN = (object[])pDataIN;
 				object[] arrDataOUT;
 				int resp = com.EjecutarSQL(arrDataIN, out arrDataOUT, out pStError);
@@ -536,14 +535,9 @@ namespace KNmPocofBD
 				pDataOUT = arrDataOUT;
 				return resp;
 			}
-			catch (TimeoutException)
+			catch (TimeoutException ex)
 			{
-				this.InicializaServer();
-				object[] arrDataIN = (object[])pDataIN;
-				object[] arrDataOUT;
-				int resp = com.EjecutarSQL(arrDataIN, out arrDataOUT, out pStError);
-				pDataOUT = arrDataOUT;
-				return resp;
+				throw new COMException(ex.GetType().FullName + "  " + Message);
 			}
 			catch (global::System.Exception ex)
 			{
@@ -558,8 +552,8 @@ namespace KNmPocofBD
 		}
 
 		/// <summary>
-		/// A faulted channel can only be aborted, because Close would throw on it. Only the current
-		/// channel is released, not the earlier ones replaced by Set_Appserver.
+		/// A faulted channel can only be aborted, because Close would throw on it. The earlier
+		/// channels were already aborted by Set_Appserver.
 		/// </summary>
 		public void Dispose()
 		{

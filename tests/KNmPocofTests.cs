@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using AppServer;
 using KNmPocofBD;
 using Xunit;
@@ -36,6 +38,16 @@ namespace KNmPocofBD.Tests
 			Assert.Equal(0, pocof.ProgramLogin(new object[] { "admin", "secreto" }, out salida, out error));
 		}
 
+		/// <summary>
+		/// Deja al canal actual un plazo que ninguna respuesta alcanza, para que la llamada siguiente
+		/// termine en TimeoutException.
+		/// </summary>
+		private void AgotarPlazo()
+		{
+			object canal = typeof(KNmPocof).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pocof);
+			((IContextChannel)canal).OperationTimeout = TimeSpan.Zero;
+		}
+
 		private void Reiniciar()
 		{
 			servidor.Detener();
@@ -49,6 +61,9 @@ namespace KNmPocofBD.Tests
 			Assert.Equal(new object[] { "admin" }, salida);
 			Assert.Equal(1, pocof.ProgramLogin(new object[] { "admin", "" }, out salida, out error));
 			Assert.Equal("Usuario o clave vacíos", error);
+			servidor.Detener();
+			Assert.Equal(1, pocof.ProgramLogin(new object[] { "admin", "secreto" }, out salida, out error));
+			Assert.NotEmpty(error);
 		}
 
 		[Fact]
@@ -67,6 +82,8 @@ namespace KNmPocofBD.Tests
 			Ingresar();
 			Assert.Equal(0, pocof.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
 			Assert.Equal(new object[] { "SELECT 1" }, salida);
+			AgotarPlazo();
+			Assert.StartsWith("System.TimeoutException", Assert.Throws<COMException>(() => pocof.EjecutarSQL(new object[] { "UPDATE T SET A = 1" }, out salida, out error)).Message);
 		}
 
 		[Fact]
@@ -123,6 +140,8 @@ namespace KNmPocofBD.Tests
 			int errores;
 			Assert.Same(DBNull.Value, pocof.AS_ApplyUpdates("NOMINA", new object[] { 1 }, 0, out errores, ref owner));
 			Assert.Equal(0, errores);
+			AgotarPlazo();
+			Assert.StartsWith("System.TimeoutException", Assert.Throws<COMException>(() => pocof.AS_ApplyUpdates("NOMINA", new object[] { 1 }, 0, out errores, ref owner)).Message);
 		}
 
 		[Fact]
@@ -156,6 +175,8 @@ namespace KNmPocofBD.Tests
 			Reiniciar();
 			pocof.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error);
 			Assert.Equal(new object[] { "SELECT 1" }, salida);
+			servidor.Detener();
+			Assert.Throws<COMException>(() => pocof.EjecutarSQL(new object[] { "SELECT 1" }, out salida, out error));
 		}
 
 		[Fact]
