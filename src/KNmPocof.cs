@@ -104,7 +104,7 @@ namespace KNmPocofBD
 			{
 				throw new COMException(ex.GetType().FullName + Message);
 			}
-			catch (global::System.Exception ex)
+			catch (Exception ex)
 			{
 				throw new COMException(ex.GetType().FullName + ex.Message);
 			}
@@ -161,7 +161,7 @@ namespace KNmPocofBD
 				Params = "";
 				return data;
 			}
-			catch (global::System.Exception ex)
+			catch (Exception ex)
 			{
 				throw new COMException(ex.GetType().FullName + ex.Message);
 			}
@@ -200,7 +200,7 @@ namespace KNmPocofBD
 			{
 				throw new COMException(ex.GetType().FullName + Message);
 			}
-			catch (global::System.Exception ex)
+			catch (Exception ex)
 			{
 				throw new COMException(ex.GetType().FullName + ex.Message);
 			}
@@ -225,7 +225,7 @@ namespace KNmPocofBD
 			{
 				throw new COMException(ex.GetType().FullName + Message);
 			}
-			catch (global::System.Exception ex)
+			catch (Exception ex)
 			{
 				throw new COMException(ex.GetType().FullName + ex.Message);
 			}
@@ -250,7 +250,7 @@ namespace KNmPocofBD
 			{
 				throw new COMException(ex.GetType().FullName + Message);
 			}
-			catch (global::System.Exception ex)
+			catch (Exception ex)
 			{
 				throw new COMException(ex.GetType().FullName + ex.Message);
 			}
@@ -275,7 +275,7 @@ namespace KNmPocofBD
 			{
 				throw new COMException(ex.GetType().FullName + Message);
 			}
-			catch (global::System.Exception ex)
+			catch (Exception ex)
 			{
 				throw new COMException(ex.GetType().FullName + ex.Message);
 			}
@@ -299,7 +299,7 @@ namespace KNmPocofBD
 			{
 				throw new COMException(ex.GetType().FullName + Message);
 			}
-			catch (global::System.Exception ex)
+			catch (Exception ex)
 			{
 				throw new COMException(ex.GetType().FullName + ex.Message);
 			}
@@ -338,7 +338,7 @@ namespace KNmPocofBD
 				p_txtError = ex.Message;
 				return 1;
 			}
-			catch (global::System.Exception ex)
+			catch (Exception ex)
 			{
 				throw new COMException(ex.Message);
 			}
@@ -377,7 +377,7 @@ namespace KNmPocofBD
 			{
 				throw new COMException(ex.GetType().FullName + Message);
 			}
-			catch (global::System.Exception ex)
+			catch (Exception ex)
 			{
 				throw new COMException(ex.GetType().FullName + ex.Message);
 			}
@@ -401,7 +401,7 @@ namespace KNmPocofBD
 			{
 				throw new COMException(ex.GetType().FullName + "  " + Message);
 			}
-			catch (global::System.Exception ex)
+			catch (Exception ex)
 			{
 				throw new COMException(ex.GetType().FullName + "  " + ex.Message);
 			}
@@ -425,7 +425,7 @@ namespace KNmPocofBD
 			{
 				throw new COMException(ex.GetType().FullName + "  " + Message);
 			}
-			catch (global::System.Exception ex)
+			catch (Exception ex)
 			{
 				throw new COMException(ex.GetType().FullName + "  " + ex.Message);
 			}
@@ -452,7 +452,7 @@ namespace KNmPocofBD
 			{
 				throw new COMException(ex.GetType().FullName + "  " + Message);
 			}
-			catch (global::System.Exception ex)
+			catch (Exception ex)
 			{
 				throw new COMException(ex.GetType().FullName + "  " + ex.Message);
 			}
@@ -478,7 +478,7 @@ namespace KNmPocofBD
 			{
 				throw new COMException(ex.GetType().FullName + "  " + Message);
 			}
-			catch (global::System.Exception ex)
+			catch (Exception ex)
 			{
 				throw new COMException(ex.GetType().FullName + "  " + ex.Message);
 			}
@@ -503,7 +503,7 @@ namespace KNmPocofBD
 			{
 				throw new COMException(ex.GetType().FullName + "  " + Message);
 			}
-			catch (global::System.Exception ex)
+			catch (Exception ex)
 			{
 				throw new COMException(ex.GetType().FullName + "  " + ex.Message);
 			}
@@ -539,7 +539,7 @@ namespace KNmPocofBD
 			{
 				throw new COMException(ex.GetType().FullName + "  " + Message);
 			}
-			catch (global::System.Exception ex)
+			catch (Exception ex)
 			{
 				throw new COMException(ex.GetType().FullName + "  " + ex.Message);
 			}
