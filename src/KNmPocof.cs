@@ -9,7 +9,7 @@ namespace KNmPocofBD
     [ComVisible(true), Guid("B1165756-95E0-4A68-AC63-5E33D1AD0894")]
     public interface IKNmPocof
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStServicio);
         int ProgramLogin([In] object p_data_in, out object p_data_out, out string p_txtError);
         int Generic([In] object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -27,8 +27,8 @@ namespace KNmPocofBD
 		private object g_data_in;
 		private object g_data_out;
 		private string g_Txterror;
-		private string g_valueA;
-		private string g_valueB;
+		private string g_servidor;
+		private string g_servicio;
 		private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
 		public KNmPocof()
@@ -42,7 +42,7 @@ namespace KNmPocofBD
 		/// </summary>
 		private void InicializaServer()
 		{
-			this.Set_Appserver(g_valueA, g_valueB);
+			this.Set_Appserver(g_servidor, g_servicio);
 			int Result = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
 			if (Result == 1)
 			{
@@ -50,17 +50,17 @@ namespace KNmPocofBD
 			}
 		}
 
-		public void Set_Appserver(String valueA, String valueB)
+		public void Set_Appserver(string pStServidor, string pStServicio)
 		{
-			g_valueA = valueA;
-			g_valueB = valueB;
+			g_servidor = pStServidor;
+			g_servicio = pStServicio;
 			// Each call aborts the previous channel, often faulted, and builds a fresh one. Saving
 			// the two values first is what lets InicializaServer rebuild the channel later.
 			if (com != null)
 			{
 				((IClientChannel)com).Abort();
 			}
-			com = new ServiceWrapper<IKNmPocofWCF>(valueA, valueB).Channel;
+			com = new ServiceWrapper<IKNmPocofWCF>(pStServidor, pStServicio).Channel;
 		}
 
 		#region "Midas.IAppServer IMPLEMENTATION"
