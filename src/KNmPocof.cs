@@ -462,9 +462,7 @@ namespace KNmPocofBD
 		{
 			try
 			{
-				object[] arrDataOUT = (object[])pDataIN;
-				int resp = com.GenerarRMT(arrDataOUT);
-				return resp;
+				return com.GenerarRMT((object[])pDataIN);
 			}
 			catch (FaultException ex)
 			{
@@ -488,8 +486,7 @@ namespace KNmPocofBD
 		{
 			try
 			{
-				object[] arrDataOUT = (object[])pDataIN;
-				com.AsignaEmpresa(arrDataOUT);
+				com.AsignaEmpresa((object[])pDataIN);
 			}
 			catch (FaultException ex)
 			{
