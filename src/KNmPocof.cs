@@ -125,7 +125,7 @@ namespace KNmPocofBD
 			object[] parameters;
 			// A single non-array value, such as a string or a number, is wrapped in a one-element
 			// array because the contract only accepts object[].
-			if ((Params is object[]) && !(Params is DBNull))
+			if (Params is object[])
 			{
 				parameters = (object[])Params;
 			}
